@@ -117,7 +117,7 @@ namespace Evritra.Voice.VoiceViewModel
         protected virtual void WriteItemToFile(TranslateItem item)
         { }
 
-        protected virtual (bool, int) CheckCurrentSentenceStartPosition()
+        protected virtual (bool findInWordsList, int currentItemStartIndex) CheckCurrentSentenceStartPosition()
         {
             return (false, 0);
         }

@@ -38,8 +38,6 @@ using Evritra.Voice.VoiceEngine.Setting;
 using Evritra.Voice.Ad.SSO;
 using Evritra.Voice.DataModels.UI;
 using Evritra.Voice.Localization.PresenterDisplay;
-using Windows.Management.Deployment;
-using Windows.ApplicationModel;
 using Evritra.Voice.DataModels.FDN;
 using Evritra.Voice.ActionEngine.Applications;
 using Evritra.Voice.VoiceViewModel.ViewModel.Translator;
