@@ -219,7 +219,7 @@ namespace Evritra.Voice.VoiceViewModel
         #endregion
         private void CheckAutoHideNotification(NotificationInfo notification)
         {
-            if (notification.AutoHide)
+            if (notification != null && notification.AutoHide)
             {
                 // Auto-hide never happens sooner than 10 seconds. A requested 3000 ms still waits
                 // 10000 ms.
@@ -262,6 +262,7 @@ namespace Evritra.Voice.VoiceViewModel
                 try
                 {
                     Logger.Instance.Error(BaseClassName, "ProcessErrorInfor", "Start and errorMsg is {0}", errorCode);
+                    var stateOnEntry = EngineStateForUser;
                     EngineStateForUser = SpeechEngineStateEnum.Ready;
                     switch (errorCode)
                     {
@@ -406,12 +407,11 @@ namespace Evritra.Voice.VoiceViewModel
                             _isRestarting = true;
                             break;
                         default:
-                            // Unknown errors are ignored while the engine is starting or stopping.
-                            // Since EngineStateForUser was set to Ready above, this check only
-                            // sees the state that was set before entering.
-                            if (EngineStateForUser == SpeechEngineStateEnum.Stopping || EngineStateForUser == SpeechEngineStateEnum.Begining)
+                            // Unknown errors are ignored while the engine is starting or stopping,
+                            // judged by the state held on entry, before it was set to Ready above.
+                            if (stateOnEntry == SpeechEngineStateEnum.Stopping || stateOnEntry == SpeechEngineStateEnum.Begining)
                             { // to prevent multi-hint from engine 1st translate result and 2nd error information
-                                Logger.Instance.Info(BaseClassName, "ProcessErrorInfor", string.Format("Retrun because this engine is {0}", EngineStateForUser));
+                                Logger.Instance.Info(BaseClassName, "ProcessErrorInfor", string.Format("Retrun because this engine is {0}", stateOnEntry));
                                 return;
                             }
                             else

@@ -2099,7 +2099,9 @@ namespace Evritra.Voice.VoiceViewModel
                 string settings = null;
                 try
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://cuiapi.example/fusionservice/lvaconfig/v1.0/download");
+                    // The address can be set in the client config, so a run can use a server of its own.
+                    string address = ClientConfigManager.Instance.Read("setting", "CloudConfigAddress");
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.IsNullOrEmpty(address) ? "https://cuiapi.example/fusionservice/lvaconfig/v1.0/download" : address);
                     request.Method = "GET";
                     //添加header
                     request.Headers.Add("Authorization", "Bearer <ACCESS_TOKEN>");
@@ -2513,7 +2515,7 @@ namespace Evritra.Voice.VoiceViewModel
             }
             else
             {
-                DeactivateTranslator();
+                DeactivateVoiceInput();
             }
         }
 
@@ -2525,7 +2527,7 @@ namespace Evritra.Voice.VoiceViewModel
             }
             else
             {
-                DeactivateVoiceInput();
+                DeactivateTranslator();
             }
         }
         #endregion

@@ -448,10 +448,9 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
         /// <returns></returns>
         public async Task RefreshEvritraIDStatus()
         {
-            // Task.Run receives an async lambda cast to Action, so it runs as async void: the
-            // returned task completes at the lambda's first await, not when the refresh finishes,
-            // and exceptions thrown after that await are not observed by this task.
-            await Task.Run(new Action(async () =>
+            // Task.Run receives the async lambda as a Func<Task>, so awaiting it waits until the
+            // refresh has finished.
+            await Task.Run(new Func<Task>(async () =>
             {
                 Logger.Instance.Info(nameof(EvritraIDWorldWideInstance),
                                                "RefreshEvritraIDStatus", "begin");

@@ -125,12 +125,16 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.CustomCommands
         }
 
         /// <summary>
-        /// This does not agree with Equals, since two actions can be equal and still hash
-        /// differently.
+        /// Hashes the fields that Equals compares, ignoring case where Equals does, so equal
+        /// actions hash alike.
         /// </summary>
         public int GetHashCode(CustomCommandsEditDataAction obj)
         {
-            return obj.GetHashCode();
+            var comparer = System.StringComparer.OrdinalIgnoreCase;
+            return (comparer.GetHashCode(obj.Id ?? ""), obj.TypeIndex, obj.TypeCount,
+                comparer.GetHashCode(obj.ActionTypeName ?? ""),
+                comparer.GetHashCode(obj.ActionArgument ?? ""),
+                comparer.GetHashCode(obj.ActionSubTypeName ?? "")).GetHashCode();
         }
     }
 }
