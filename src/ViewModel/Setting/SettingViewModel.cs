@@ -133,7 +133,6 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Setting
             IsAIChipChecked = "true".Equals(ClientConfigManager.Instance.Read("setting", AIChipOpenKey), StringComparison.OrdinalIgnoreCase);
             CurrentAIChipItem = AIChipItems.FirstOrDefault(i => i.Item1 == ClientConfigManager.Instance.Read("setting", AIChipItemKey));
             _userExperiencePlan = "true".Equals(ClientConfigManager.Instance.Read("setting", UserExperiencePlanKey), StringComparison.OrdinalIgnoreCase);
-            OnPropertyChanged(null);
         }
 
         /// <summary>
@@ -172,7 +171,6 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Setting
             TranslationEnabled = manager.TranslationEnabled;
             VoiceInputEnabled = manager.VoiceInputEnabled;
             SubtitleEnabled = manager.SubtitleEnabled;
-            OnPropertyChanged(null);
         }
 
         public void UpdateVSISettings()
@@ -182,7 +180,6 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Setting
                 ProductLanguages = new List<LanguageItem>(VoicePropertyManager.Instance.ProductLanguages);
             }
             IsVSIAvailable = ViewModelManager.Instance.IsVSIAvailable == true;
-            OnPropertyChanged(null);
         }
 
         /// <summary>
