@@ -7,6 +7,8 @@ using System.Windows;
 using System.Windows.Threading;
 using Evritra.Voice.Common;
 using Evritra.Voice.DataModels.UI;
+using Evritra.Voice.Message;
+using Evritra.Voice.VoiceEngine;
 using Evritra.Voice.VoiceViewModel;
 using Xunit;
 
@@ -103,6 +105,34 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             {
                 WaitUntil(() => Manager.IsVSIAvailable == true && MainWindowEvents.Exists(e => e.Type == MainWindowEventType.InstallOrUpdateService));
             }
+        }
+
+        /// <summary>
+        /// What the engine was asked, oldest first.
+        /// </summary>
+        public static List<ClientMessage> Requests => VoiceEngineController.Instance.Requests;
+
+        public static bool Requested(string msg, string command)
+        {
+            return Requests.Exists(r => r.Msg == msg && r.Command == command);
+        }
+
+        /// <summary>
+        /// The engine says this (a ServiceMessage or an older JSON string), on the UI thread.
+        /// </summary>
+        public static void Deliver(object message, MessageCallback callback = null)
+        {
+            Ui(() => VoiceEngineController.Instance.DeliverMessage(message, callback));
+        }
+
+        public static ServiceMessage Message(string msg, string command, object content = null)
+        {
+            return new ServiceMessage()
+            {
+                Msg = msg,
+                Command = command,
+                Content = content == null ? null : new ContentData() { Content = content, ContentType = content.GetType() }
+            };
         }
 
         public static void Clear()

@@ -40,6 +40,10 @@ namespace Evritra.Voice.VoiceViewModel.Model.Translator
 
         public long CurrentTime { get; set; }
 
-        public bool IsCompleted { get; set; }
+        /// <summary>
+        /// A new item holds no sentence yet, so it counts as completed: the first sentence of a
+        /// session is not held back behind it.
+        /// </summary>
+        public bool IsCompleted { get; set; } = true;
     }
 }
