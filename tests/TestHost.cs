@@ -98,7 +98,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Manager.ChangeViewEvent = e => Record(ChangeViews, e);
                 Manager.CloseViewEvent = e => Record(CloseViews, e);
                 Manager.ShowMessageDialogEvent = e => { Record(Dialogs, e); return DialogAnswer; };
-                Manager.VSIStatusChangedEvent = null;
                 Manager.Initial(arg);
             });
             if (setUp)
