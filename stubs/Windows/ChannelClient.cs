@@ -57,7 +57,7 @@ namespace Evritra.Voice.Common
                 _sent.Add(message);
             }
             Logger.Instance.Info(nameof(ChannelClient), "SendMessage", message);
-            var reply = JObject.Parse(message)["Content"]?["Content"]?.ToString() ?? message;
+            var reply = (JObject.Parse(message)["Content"] as JObject)?["Content"]?.ToString() ?? message;
             callback?.Invoke(MsgFinishReason.MsgFinish_OK, reply);
             return true;
         }
