@@ -72,7 +72,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Manager.UnInitial();
                 Manager.Initial(null);
             });
-            WaitUntil(() => VoiceEngineController.Instance.IsStarted && Manager.IsVSIAvailable == true);
+            WaitForEngine();
             Assert.False(Has(MainWindowEventType.ShowOOBE));
             Assert.Equal("fr-FR", CuiRequestAgent.Language);
         }

@@ -85,6 +85,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 {
                     Manager.UnInitial();
                 }
+                // A new process would start with voice not enabled.
+                Manager.UpdateOOBEInfo(false, null, null);
                 Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
                 var lines = new List<string> { "[setting]", "CloudConfigAddress=http://127.0.0.1:1/" };
                 if (setUp)
@@ -93,7 +95,10 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 }
                 lines.AddRange(config);
                 File.WriteAllLines(ConfigFile, lines);
+                Manager.IsVSIAvailable = null;
+                Manager.HasNewUpdatePackage = false;
                 Clear();
+                _requestsAtStart = VoiceEngineController.Instance.Requests.Count;
                 DialogAnswer = null;
                 Manager.ChangeViewEvent = e => Record(ChangeViews, e);
                 Manager.CloseViewEvent = e => Record(CloseViews, e);
@@ -102,14 +107,23 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             });
             if (setUp)
             {
-                WaitUntil(() => Manager.IsVSIAvailable == true && MainWindowEvents.Exists(e => e.Type == MainWindowEventType.InstallOrUpdateService));
+                WaitForEngine();
             }
         }
 
+        private static int _requestsAtStart;
+
         /// <summary>
-        /// What the engine was asked, oldest first.
+        /// What the engine was asked since the last start, oldest first.
         /// </summary>
-        public static List<ClientMessage> Requests => VoiceEngineController.Instance.Requests;
+        public static List<ClientMessage> Requests
+        {
+            get
+            {
+                var requests = VoiceEngineController.Instance.Requests;
+                return requests.GetRange(_requestsAtStart, requests.Count - _requestsAtStart);
+            }
+        }
 
         public static bool Requested(string msg, string command)
         {
@@ -132,6 +146,14 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Command = command,
                 Content = content == null ? null : new ContentData() { Content = content, ContentType = content.GetType() }
             };
+        }
+
+        /// <summary>
+        /// Waits until the engine's start (on its own thread) has ended with VSI authorized.
+        /// </summary>
+        public static void WaitForEngine()
+        {
+            WaitUntil(() => Manager.IsVSIAvailable == true && Has(MainWindowEventType.InstallOrUpdateService));
         }
 
         public static void Clear()
