@@ -40,15 +40,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         [Fact]
         public void StartWithCnRecordsEndpointsAndSavesComponent()
         {
-            Start(setUp: true);
-            ClientConfigManager.Instance.Write("setting", "CloudConfigAddress", _cloud.Url);
-            ClientConfigManager.Instance.Write("setting", "EndPoint", "cn");
-            Ui(() =>
-            {
-                Manager.UnInitial();
-                Manager.Initial(null);
-            });
-            WaitUntil(() => ProductLanguages().Count > 0);
+            Start(null, true, "EndPoint=cn", "CloudConfigAddress=" + _cloud.Url);
+
             Assert.Equal(1, _cloud.Requests);
             Assert.Equal(new[] { "us United States", "cn China" }, ProductLanguages());
             Assert.Equal("266", Saved);

@@ -88,12 +88,14 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 // A new process would start with voice not enabled.
                 Manager.UpdateOOBEInfo(false, null, null);
                 Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
-                var lines = new List<string> { "[setting]", "CloudConfigAddress=http://127.0.0.1:1/" };
+                // The first line of a key wins, so the given lines come before the defaults.
+                var lines = new List<string> { "[setting]" };
+                lines.AddRange(config);
                 if (setUp)
                 {
                     lines.AddRange(new[] { "enable_0303175=true", "Language=en-US", "EndPoint=us" });
                 }
-                lines.AddRange(config);
+                lines.Add("CloudConfigAddress=http://127.0.0.1:1/");
                 File.WriteAllLines(ConfigFile, lines);
                 Manager.IsVSIAvailable = null;
                 Manager.HasNewUpdatePackage = false;
