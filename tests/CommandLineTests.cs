@@ -1,6 +1,5 @@
 using Evritra.Voice.Common;
 using Evritra.Voice.DataModels.UI;
-using Evritra.Voice.VoiceEngine.Setting;
 using Evritra.Voice.VoiceSpeechService;
 using MvaActivation.Win32;
 using Xunit;
@@ -16,14 +15,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         private static bool WakeupRequested(ACTIVATION_TYPE type)
         {
             return Requests.Exists(r => r.Command == Constants.CognitionCommand_Cognition_WakeupStart && Equals(r.Content?.Content, type));
-        }
-
-        /// <summary>
-        /// The engine authorizes again, as it does when the token is renewed.
-        /// </summary>
-        public static void Authorize()
-        {
-            Ui(() => VoicePropertyManager.Instance.UpdateVsiProperty("token", null, SpeechServiceManager.Instance.VoiceToTextConfig));
         }
 
         [Fact]
@@ -150,14 +141,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Clear();
                 Parse(arg);
                 Assert.True(Has(MainWindowEventType.ShowNotifyIconContextMenu));
-            }
-        }
-
-        public static VSIStatusType LastIcon()
-        {
-            lock (MainWindowEvents)
-            {
-                return (VSIStatusType)MainWindowEvents.FindLast(e => e.Type == MainWindowEventType.ChangeNotifyIcon).Args;
             }
         }
     }

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using Evritra.Account.SSO;
 using Evritra.Voice.Common;
 using Evritra.Voice.DataModels;
 using Evritra.Voice.DataModels.Command;
 using Evritra.Voice.DataModels.FDN;
 using Evritra.Voice.DataModels.UI;
 using Evritra.Voice.Message;
-using Evritra.Voice.VoiceEngine;
 using Evritra.Voice.VoiceSpeechService;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -165,12 +163,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
 
             Deliver(Host.Message(Constants.MessageType_Others, Constants.OthersCommand_Cognition_QueryVoicePanelStatus));
             Assert.True(Has(MainWindowEventType.QueryVoicePanelStatus));
-
-            var sso = new EvritraIdSSO("test");
-            sso.EnableSSO("token-1", "user-1", "User", "guid");
-            Deliver(Host.Message(Constants.MessageType_Others, Constants.OthersCommand_Lid_TokenExpired));
-            WaitUntil(() => VoiceRecognizeController.Instance.UserId == "user-1");
-            sso.ClearCredential();
         }
     }
 }

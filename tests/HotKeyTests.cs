@@ -49,7 +49,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             Ui(() => Manager.ProcessSoftwareHotKeyEvent());
             Assert.False(Has(ChangeViews, ViewType.Translator));
 
-            CommandLineTests.Authorize();
+            Authorize();
             Assert.True(Has(ChangeViews, ViewType.Translator));
         }
 

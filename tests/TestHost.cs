@@ -9,6 +9,8 @@ using Evritra.Voice.Common;
 using Evritra.Voice.DataModels.UI;
 using Evritra.Voice.Message;
 using Evritra.Voice.VoiceEngine;
+using Evritra.Voice.VoiceEngine.Setting;
+using Evritra.Voice.VoiceSpeechService;
 using Evritra.Voice.VoiceViewModel;
 using Xunit;
 
@@ -156,6 +158,22 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         public static void WaitForEngine()
         {
             WaitUntil(() => Manager.IsVSIAvailable == true && Has(MainWindowEventType.InstallOrUpdateService));
+        }
+
+        /// <summary>
+        /// The engine authorizes again, as it does when the token is renewed.
+        /// </summary>
+        public static void Authorize()
+        {
+            Ui(() => VoicePropertyManager.Instance.UpdateVsiProperty("token", null, SpeechServiceManager.Instance.VoiceToTextConfig));
+        }
+
+        public static VSIStatusType LastIcon()
+        {
+            lock (MainWindowEvents)
+            {
+                return (VSIStatusType)MainWindowEvents.FindLast(e => e.Type == MainWindowEventType.ChangeNotifyIcon).Args;
+            }
         }
 
         public static void Clear()

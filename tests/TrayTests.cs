@@ -87,7 +87,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                     Manager.HasNewUpdatePackage = c.update;
                     Manager.IsVSIAvailable = c.vsi;
                 });
-                Assert.Equal(c.icon, CommandLineTests.LastIcon());
+                Assert.Equal(c.icon, LastIcon());
             }
             Ui(() =>
             {

@@ -41,10 +41,10 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Ui(() => VoicePropertyManager.Instance.UpdateVsiProperty("", null, null));
                 Assert.False(Manager.IsVSIAvailable);
                 Assert.False(Manager.SubtitleViewModelInstance.IsVsiAuthorized);
-                Assert.Equal(VSIStatusType.VSIUnavailable, CommandLineTests.LastIcon());
+                Assert.Equal(VSIStatusType.VSIUnavailable, LastIcon());
 
                 BalanceManager.Instance.IsPaiedAccount = true;
-                CommandLineTests.Authorize();
+                Authorize();
                 Assert.True(Manager.IsVSIAvailable);
                 Assert.True(Manager.SubtitleViewModelInstance.IsVsiAuthorized);
                 Assert.Contains("\"ready\":false", AdRendererState());
@@ -71,7 +71,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
 
                 Ui(() => AudioDevices.SetMicrophoneOn(false));
                 Assert.False(Manager.IsMicrophoneOn);
-                Assert.Equal(VSIStatusType.VSIAvailableMicrophoneMute, CommandLineTests.LastIcon());
+                Assert.Equal(VSIStatusType.VSIAvailableMicrophoneMute, LastIcon());
 
                 Ui(() => Manager.IsVSIAvailable = false);
                 Ui(() => AudioDevices.SetMicrophoneOn(true));
