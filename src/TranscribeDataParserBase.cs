@@ -874,9 +874,9 @@ namespace Evritra.Voice.VoiceViewModel
                 int currentDisplayedIndex = currentItemStartIndex;
 
                 int j = 0;
-                // Only characters before the cut index are compared. Text after the punctuation is
-                // held back until a later result confirms it.
-                for (; currentDisplayedIndex < i && j < punctuationIndex; currentDisplayedIndex++, j++)
+                // Only characters up to the cut index, the punctuation, are compared. Text after
+                // the punctuation is held back until a later result confirms it.
+                for (; currentDisplayedIndex < i && j <= punctuationIndex; currentDisplayedIndex++, j++)
                 {
                     if (this.DisplayTranslateItem.TargetText[currentDisplayedIndex] != newItem.TargetText[j])
                     {
@@ -891,13 +891,13 @@ namespace Evritra.Voice.VoiceViewModel
                 if (currentDisplayedIndex == i) // displayed Item is smaller than new Item
                 {
                     Logger.Instance.Info(BaseClassName, "ReplaceDispalyedTargetText", string.Format("i=={0} and this._words.count={1}, j={2}, newItem.TargetText.Length={3}", i, _targetWords?.Count, j, newItem.TargetText.Length));
-                    if (j < punctuationIndex)
+                    if (j <= punctuationIndex)
                     {
                         // The rest of a partly shown word is appended directly so that words stay
                         // whole, matching how the source side handles it.
                         if (!string.IsNullOrWhiteSpace(newItem.TargetText[j].ToString()) && LanguageIsLatinSeries(ConfigInstance.CurrentTargetLanguage.ID))
                         {
-                            var ss = newItem.TargetText.Substring(j, punctuationIndex - j);
+                            var ss = newItem.TargetText.Substring(j, punctuationIndex - j + 1);
                             int index = ss.IndexOf(' ');
                             if (index < 0)
                             {
@@ -913,7 +913,7 @@ namespace Evritra.Voice.VoiceViewModel
                     }
 
                     var otherWords = new List<string>();
-                    if (j < punctuationIndex)
+                    if (j <= punctuationIndex)
                     {
                         // The length includes the punctuation character itself, which is why one
                         // is added here.
@@ -1128,8 +1128,8 @@ namespace Evritra.Voice.VoiceViewModel
                                     // For space-separated languages the word index is turned into
                                     // a character index by adding each word's length plus one
                                     // separator. With words "Hi" and "there," at index 1 the
-                                    // position is 3+7=10, and 10-1 gives 9, the index of the
-                                    // comma.
+                                    // position is 3+7=10, and 10-2 gives 8, the index of the
+                                    // comma (the last separator is not in the text).
                                     int position = 0;
                                     for (int i = 0; i <= (index + currentDisplayedItemWordsCount); i++)
                                     {
@@ -1137,7 +1137,7 @@ namespace Evritra.Voice.VoiceViewModel
                                         position++;
                                     }
 
-                                    result = new Tuple<bool, int>(true, position - 1);
+                                    result = new Tuple<bool, int>(true, position - 2);
                                 }
                                 else
                                 {

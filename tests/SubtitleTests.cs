@@ -22,7 +22,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
     internal static class Subtitles
     {
         /// <summary>
-        /// The engine records each session to its audio path, which keeps the path unshared.
+        /// The engine records each session to its audio path; its stand-in has no audio, so the
+        /// tests make the empty recording.
         /// </summary>
         static Subtitles()
         {
@@ -47,15 +48,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Authorize();
             }
             return window;
-        }
-
-        /// <summary>
-        /// The engine says its VSI properties again, as when it has authorized the client.
-        /// </summary>
-        public static void Authorize()
-        {
-            var properties = VoicePropertyManager.Instance;
-            Ui(() => properties.UpdateVsiProperty(properties.AuthToken, properties.EvritraID, properties.VoiceToTextConfig));
         }
 
         public static void Run(SubtitleViewModel window, Action alongside = null)
@@ -184,6 +176,22 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             var farBehind = cut + " ten a b c d e f g h i j";
             Say("s1", 4, "a b c d", farBehind);
             WaitUntil(() => display.TargetText == farBehind);
+        }
+
+        [Fact]
+        public void LatinTargetKeepsItsLastLetterAndEndingPunctuation()
+        {
+            var window = Open();
+            Run(window);
+            var display = window.DisplayTranslateItem;
+            Say("s1", 1, "Hello", "Bonjour");
+            WaitUntil(() => display.TargetText == "Bonjour");
+
+            Say("s1", 2, "Hello all", "Bonjour one two three four five six.");
+            WaitUntil(() => display.TargetText == "Bonjour one two three four five six.");
+
+            Say("s1", 3, "Hello all", "Bonjour one two three four five six!", isEnd: true);
+            WaitUntil(() => display.TargetText == "Bonjour one two three four five six!");
         }
 
         [Fact]

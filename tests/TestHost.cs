@@ -90,9 +90,11 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 // A new process would start with voice not enabled.
                 Manager.UpdateOOBEInfo(false, null, null);
                 Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
-                // The first line of a key wins, so the given lines come before the defaults.
+                // The first line of a key wins, so the given lines (which may open other sections)
+                // come before the defaults.
                 var lines = new List<string> { "[setting]" };
                 lines.AddRange(config);
+                lines.Add("[setting]");
                 if (setUp)
                 {
                     lines.AddRange(new[] { "enable_0303175=true", "Language=en-US", "EndPoint=us" });
