@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Evritra.Voice.Common;
 using Evritra.Voice.VoiceViewModel.Model.Translator;
@@ -13,24 +14,24 @@ namespace Evritra.Voice.VoiceViewModel
     {
         public static ViewModelFilesHelper Instance { get; } = new ViewModelFilesHelper();
 
-        private string _lastPath;
+        private readonly HashSet<string> _givenPaths = new HashSet<string>();
 
         public static string RecordsFolder => Path.Combine(Paths.DataFolder, "Records");
 
         /// <summary>
         /// A new path, without extension, for a session's files: the prefix and the time, with a
-        /// number added while files of that name exist or the last session had it.
+        /// number added while files of that name exist or an earlier session was given it.
         /// </summary>
         public string GetSubtitleSaveFileName(string prefix)
         {
             Directory.CreateDirectory(RecordsFolder);
             string name = Path.Combine(RecordsFolder, $"{prefix}_{DateTime.Now:yyyyMMdd_HHmmss}");
             string path = name;
-            for (int i = 1; path == _lastPath || Directory.GetFiles(RecordsFolder, Path.GetFileName(path) + ".*").Length > 0; i++)
+            for (int i = 1; _givenPaths.Contains(path) || Directory.GetFiles(RecordsFolder, Path.GetFileName(path) + ".*").Length > 0; i++)
             {
                 path = $"{name}_{i}";
             }
-            _lastPath = path;
+            _givenPaths.Add(path);
             return path;
         }
 
