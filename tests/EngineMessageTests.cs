@@ -27,8 +27,6 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 new SkillResultActionData() { ActionName = action, ActionData = data, ActionItem = item }));
         }
 
-        private static bool Logged(string text) => File.ReadAllText(Path.Combine(Paths.LogFolder, "client.log")).Contains(text);
-
         [Fact]
         public void OlderOperationsShowContentOrGoToTheClientModules()
         {

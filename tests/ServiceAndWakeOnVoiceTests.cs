@@ -98,9 +98,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
 
             Assert.Equal(2, Requests.FindAll(r => Equals(r.Content?.Content, ACTIVATION_TYPE.OVERSEA)).Count);
             Assert.Contains(Requests, r => Equals(r.Content?.Content, ACTIVATION_TYPE.CUSTOM_KEYWORD));
-            var log = System.IO.File.ReadAllText(System.IO.Path.Combine(Paths.LogFolder, "client.log"));
-            Assert.Contains("LVALudp.VoiceService_WoV: xiaolexiaole, AISPEECH", log);
-            Assert.Contains("LVALudp.VoiceService_WoV: other, unknown", log);
+            Assert.True(Logged("LVALudp.VoiceService_WoV: xiaolexiaole, AISPEECH"));
+            Assert.True(Logged("LVALudp.VoiceService_WoV: other, unknown"));
         }
 
         [Fact]

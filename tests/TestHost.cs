@@ -178,6 +178,11 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             }
         }
 
+        /// <summary>
+        /// Whether the client log holds this text.
+        /// </summary>
+        public static bool Logged(string text) => File.ReadAllText(Path.Combine(Paths.LogFolder, "client.log")).Contains(text);
+
         public static void Clear()
         {
             lock (MainWindowEvents) MainWindowEvents.Clear();
