@@ -967,7 +967,10 @@ namespace Evritra.Voice.VoiceViewModel
 
                         for (int i = 0; i < _jumptargetWordsCount; i++)
                         {
-                            if (LanguageIsLatinSeries(ConfigInstance.CurrentTargetLanguage.ID) && !string.IsNullOrEmpty(this.DisplayTranslateItem.TargetText))
+                            // The space goes in only when this tick appends a word: a line break
+                            // that waits alone for its next word appends nothing.
+                            if (LanguageIsLatinSeries(ConfigInstance.CurrentTargetLanguage.ID) && !string.IsNullOrEmpty(this.DisplayTranslateItem.TargetText)
+                                && (_targetWords[0].ToString() != "\n" || _targetWords.Count > 1))
                             {
                                 if (this.DisplayTranslateItem.TargetText.Last().ToString() != "\n")
                                 {

@@ -243,6 +243,7 @@ namespace Evritra.Voice.VoiceViewModel
 
         private ViewModelManager()
         {
+            this.CognitiveEnabled = true;
             this.TranslationEnabled = true;
             this.SubtitleEnabled = true;
             this.VoiceInputEnabled = true;
@@ -2111,16 +2112,16 @@ namespace Evritra.Voice.VoiceViewModel
                     {
                         using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                         {
-                            settings = sr.ReadToEnd();
+                            string body = sr.ReadToEnd();
 
                             // The response body is cut down to the span from the first '{' to the
                             // last '}', which drops any text around the JSON. For "x{...}y" only
                             // "{...}" is kept.
-                            int startIndex = settings.IndexOf('{');
-                            int endIndex = settings.LastIndexOf('}');
+                            int startIndex = body.IndexOf('{');
+                            int endIndex = body.LastIndexOf('}');
                             if (endIndex > startIndex)
                             {
-                                settings = settings.Substring(startIndex, endIndex - startIndex + 1);
+                                settings = body.Substring(startIndex, endIndex - startIndex + 1);
                             }
                             else
                             {
@@ -2128,7 +2129,7 @@ namespace Evritra.Voice.VoiceViewModel
                                 // from the first '{' onward is kept. If there is no '{' at all,
                                 // startIndex is -1 and Substring throws. The surrounding catch
                                 // then only logs a warning and settings stays null.
-                                settings = settings.Substring(startIndex);
+                                settings = body.Substring(startIndex);
                             }
 
                             response.Close();

@@ -71,12 +71,17 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         }
 
         [Fact]
-        public void FailedDownloadReturnsTheSavedValueAndLeavesIt()
+        public void FailedDownloadOrABodyWithoutJsonReturnsTheSavedValueAndLeavesIt()
         {
             ClientConfigManager.Instance.Write("product", "conponent", "42");
             _cloud.Status = 500;
             Assert.Equal(42u, Query("cn", "T15", "SN-1"));
             Assert.Equal(1, _cloud.Requests);
+            Assert.Equal("42", Saved);
+
+            _cloud.Status = 200;
+            _cloud.Body = "service under maintenance";
+            Assert.Equal(42u, Query("cn", "T15", "SN-1"));
             Assert.Equal("42", Saved);
         }
 

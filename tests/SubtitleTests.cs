@@ -195,6 +195,20 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         }
 
         [Fact]
+        public void LatinTargetGathersNoSpacesWhileALineBreakWaits()
+        {
+            var window = Open();
+            Run(window);
+            var display = window.DisplayTranslateItem;
+            Say("s1", 1, "Hello", "one two", isEnd: true);
+            WaitUntil(() => display.TargetText == "one two");
+
+            Say("s2", 1, "Next", "next");
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal("one two", Ui(() => display.TargetText));
+        }
+
+        [Fact]
         public void CharacterLanguagesCharacterByCharacterUpToAPunctuation()
         {
             var window = Open(true, "[subtitle]", "Subtitle_SourceLanguage=chinese", "Subtitle_TargetLanguage=ja-jp");
