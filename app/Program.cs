@@ -31,6 +31,7 @@ namespace Evritra.Voice.App
                 return null;
             };
 
+            manager.InitSettings();
             manager.Initial(args.Length > 0 ? args[0] : null);
 
             var reader = new Thread(() =>

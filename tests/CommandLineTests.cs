@@ -63,21 +63,15 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         }
 
         [Fact]
-        public void AiChipAsksForItsItemOnceVsiIsAuthorizedAgain()
+        public void AiChipAsksForItsItemOnceTheEngineHasAuthorizedTheAccountAgain()
         {
             Start(null, true, "AIChipOpen=true", "AIChipItem=Weather");
-            Ui(() =>
-            {
-                Manager.InitSettings();
-                Manager.SettingViewModelInstance.AIChipEnable = true;
-            });
+            Ui(() => Manager.SettingViewModelInstance.AIChipEnable = true);
 
             Parse(Constants.CommandLine_LvaAIChip);
-            Assert.False(Requested(Constants.MessageType_Cognition, Constants.CognitionCommand_Cognition_TextRecognize));
 
-            Authorize();
-            Assert.Contains(Requests, r => r.Command == Constants.CognitionCommand_Cognition_TextRecognize
-                && (string)r.Content.Content == Localization.PresenterDisplay.StringResources.AIChip_Item_Action_Weather);
+            WaitUntil(() => Requests.Exists(r => r.Command == Constants.CognitionCommand_Cognition_TextRecognize
+                && (string)r.Content.Content == Localization.PresenterDisplay.StringResources.AIChip_Item_Action_Weather));
         }
 
         [Fact]

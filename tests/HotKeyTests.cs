@@ -11,11 +11,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         private static void StartWithHotKey(HotKeyType type, params string[] config)
         {
             Start(null, true, config);
-            Ui(() =>
-            {
-                Manager.InitSettings();
-                Manager.HotKey = new HotKeyData() { Type = type, Name = "key" };
-            });
+            Ui(() => Manager.HotKey = new HotKeyData() { Type = type, Name = "key" });
         }
 
         [Fact]

@@ -52,11 +52,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         public void ServiceChannelMessages()
         {
             Start(null, true, "FnsOpen=Subtitle");
-            Ui(() =>
-            {
-                Manager.InitSettings();
-                Manager.HotKey = new HotKeyData() { Type = HotKeyType.HardwareHotKey };
-            });
+            Ui(() => Manager.HotKey = new HotKeyData() { Type = HotKeyType.HardwareHotKey });
 
             FromService(Constants.OthersCommand_FnkeyEvent, null);
             Assert.True(Has(ChangeViews, ViewType.Subtitle));

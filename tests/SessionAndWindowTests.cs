@@ -101,6 +101,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
 
             Ui(() => Manager.ActivateTranslator(true));
             WaitUntil(() => SpeechServiceManager.Instance.TranslationStatus == SpeechServiceStatus.Started);
+            var language = ((SpeechStartRequest)Requests.Find(r => r.Msg == Constants.MessageType_Translation).Content.Content).Language;
+            Assert.Equal(("english", "english"), (language.FromLanguage, language.ToLanguage));
             Ui(() => Manager.ActivateVoiceInput());
             lock (ChangeViews)
             {

@@ -78,9 +78,9 @@ namespace Evritra.Voice.VoiceViewModel.Tests
         }
 
         [Fact]
-        public void StartWhenSetUpAuthorizesAndTellsTheEngine()
+        public void StartWhenSetUpAuthorizesAndTellsTheEngineWithTheSavedSettings()
         {
-            Start(null, true);
+            Start(null, true, "UserExperiencePlan=true");
 
             Assert.Equal("en-US", CuiRequestAgent.Language);
             Assert.Equal("us", CuiRequestAgent.Endpoint);
@@ -90,7 +90,8 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             {
                 Assert.Contains(MainWindowEvents, e => e.Type == MainWindowEventType.ChangeNotifyIcon && (VSIStatusType)e.Args == VSIStatusType.VSIAvailable);
             }
-            Assert.True(Requested(Constants.MessageType_Context, Constants.CognitionCommand_Cognition_ContextUpdate));
+            var context = Requests.Find(r => r.Msg == Constants.MessageType_Context && r.Command == Constants.CognitionCommand_Cognition_ContextUpdate);
+            Assert.True(((DataModels.CognitionContext)context.Content.Content).UserExperiencePlanSettings.Transcripts);
             Assert.Contains(Requests, r => r.Command == Constants.CognitionCommand_Custom_ContextUpdate
                 && ((DataModels.CustomContext)r.Content.Content).Name == Constants.CognitionCommand_Cognition_ContextUpdate_AdRendererState);
             Assert.True(Requested(Constants.MessageType_CognitionShortcut, Constants.CognitionCommand_Cognition_ShortcutUpdate));

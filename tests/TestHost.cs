@@ -76,8 +76,9 @@ namespace Evritra.Voice.VoiceViewModel.Tests
 
         /// <summary>
         /// Starts the client afresh, as a new launch with this argument: the old run ends, the
-        /// config holds only the given lines, and the recorded events are cleared. With set-up
-        /// done it waits until VSI is authorized.
+        /// config holds only the given lines, the recorded events are cleared, and the settings
+        /// are loaded before Initial, as the start does. With set-up done it waits until VSI is
+        /// authorized.
         /// </summary>
         public static void Start(string arg = null, bool setUp = false, params string[] config)
         {
@@ -109,6 +110,7 @@ namespace Evritra.Voice.VoiceViewModel.Tests
                 Manager.ChangeViewEvent = e => Record(ChangeViews, e);
                 Manager.CloseViewEvent = e => Record(CloseViews, e);
                 Manager.ShowMessageDialogEvent = e => { Record(Dialogs, e); return DialogAnswer; };
+                Manager.InitSettings();
                 Manager.Initial(arg);
             });
             if (setUp)

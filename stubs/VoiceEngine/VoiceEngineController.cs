@@ -1,6 +1,7 @@
-// Stand-in for the voice engine and its cloud, which can't run here. It authorizes at start,
-// keeps and logs each request, answers the start and stop of subtitle, translation and
-// dictation, and delivers what a caller hands it as the engine would.
+// Stand-in for the voice engine and its cloud, which can't run here. It authorizes at start
+// and for each account the recognizer is given while it runs, keeps and logs each request,
+// answers the start and stop of subtitle, translation and dictation, and delivers what a
+// caller hands it as the engine would.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -73,9 +74,18 @@ namespace Evritra.Voice.VoiceEngine
                 language, endpoint, components, serverType, logLevel, logPath, userData?.UserID);
             IsStarted = true;
             VoiceRecognizeController.Instance.IsInited = true;
+            Authorize(userData?.UserID);
+        }
+
+        /// <summary>
+        /// Authorizes the voice service for this account (or none) with a new token and the
+        /// offered languages.
+        /// </summary>
+        public void Authorize(string userId)
+        {
             VoicePropertyManager.Instance.UpdateVsiProperty(
                 "vsi-" + Guid.NewGuid().ToString("N"),
-                userData?.UserID,
+                userId,
                 new LanguagesConfigData()
                 {
                     SourceLanguages = new List<LanguageItem>(OfferedLanguages),

@@ -1,5 +1,8 @@
 // Stand-in for the engine's recognizer, which can't run here: it keeps the account and the
-// voice status it is given and counts the audio it receives.
+// voice status it is given and counts the audio it receives. An account given while the engine
+// runs has the engine authorize again, afterwards, as its other answers come.
+using System;
+using System.Windows;
 using Evritra.Voice.Common;
 using Evritra.Voice.VoiceEngine.Data;
 
@@ -37,6 +40,10 @@ namespace Evritra.Voice.VoiceEngine
             UserId = userId;
             Token = token;
             Logger.Instance.Info(ClassName, "UpdateEvritraIdStatus", "userId={0}, signedIn={1}, deviceId={2}, appId={3}", userId, !string.IsNullOrEmpty(token), deviceId, appId);
+            if (IsInited)
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => VoiceEngineController.Instance.Authorize(userId)));
+            }
         }
 
         public void SetVoiceStatus(VOICE_STATUS_TYPE type, int value, object param)

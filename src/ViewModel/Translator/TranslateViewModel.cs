@@ -17,6 +17,8 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Translator
             _ownerViewType = ViewType.Translator;
             SpeechServiceManager.Instance.SpeechTranslationEvent -= OnSpeechTranslationEvent;
             SpeechServiceManager.Instance.SpeechTranslationEvent += OnSpeechTranslationEvent;
+            SpeechServiceManager.Instance.LanguageCapabilityChanged -= OnLanguageCapabilityChanged;
+            SpeechServiceManager.Instance.LanguageCapabilityChanged += OnLanguageCapabilityChanged;
         }
 
         /// <summary>
@@ -59,6 +61,11 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Translator
             {
                 Logger.Instance.Error(ClassName, "StopPrivate", "Exception:{0}", ex.Message);
             }
+        }
+
+        private void OnLanguageCapabilityChanged(object sender, LanguagesConfigData e)
+        {
+            ConfigInstance.SetSupportedLanguageList();
         }
 
         private void OnSpeechTranslationEvent(object sender, ServiceTranslationEventArgs e)
