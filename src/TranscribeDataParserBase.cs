@@ -224,11 +224,17 @@ namespace Evritra.Voice.VoiceViewModel
                 // Auto-hide never happens sooner than 10 seconds. A requested 3000 ms still waits
                 // 10000 ms.
                 int timeout = notification.AutoHideTime < 10000 ? 10000 : notification.AutoHideTime; // minimum 10s
+                // A newer notification replaces the older one's timer, so only it hides and restarts.
+                _autoHideNotificationTimer?.Stop();
                 _autoHideNotificationTimer = new Timer(timeout);
-                // System.Timers.Timer raises Elapsed on a thread-pool thread, so this handler runs
-                // off the UI thread.
-                _autoHideNotificationTimer.Elapsed += (s, e) =>
+                // System.Timers.Timer raises Elapsed on a thread-pool thread, so the handler is
+                // posted to the UI thread, where a timer that was replaced meanwhile does nothing.
+                _autoHideNotificationTimer.Elapsed += (s, e) => Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
+                    if (s != _autoHideNotificationTimer)
+                    {
+                        return;
+                    }
                     // A restart allowed by this notification begins when it hides, after which the
                     // restarting flag is cleared.
                     if (notification.AutoRestart)
@@ -238,7 +244,7 @@ namespace Evritra.Voice.VoiceViewModel
                     }
                     IsNotificationVisible = false;
                     _autoHideNotificationTimer = null;
-                };
+                }));
                 _autoHideNotificationTimer.AutoReset = false;
                 _autoHideNotificationTimer.Enabled = true;
                 _autoHideNotificationTimer.Start();
@@ -452,6 +458,7 @@ namespace Evritra.Voice.VoiceViewModel
                         {
                             PreText = StringResources.TooLongTimePrompt,
                             CloseNotifiCationAction = OnCloseNotification,
+                            HyperLinkAction = StartPrivate,
                             LinkText = StringResources.TranslateTimeoutPrompt_LinkText
                         };
                         break;
@@ -1098,9 +1105,9 @@ namespace Evritra.Voice.VoiceViewModel
                 else
                 {
                     int index = this._targetWords.FindLastIndex(s => s.Equals("\n"));
-                    // When the current sentence starts in the queue, the stable count runs from
-                    // the last queued line break to the end of the queue.
-                    currentDisplayedItemWordsCount = this._targetWords.Count() - index;
+                    // When the current sentence starts in the queue, the stable count is the words
+                    // queued after the last line break, which itself is not counted.
+                    currentDisplayedItemWordsCount = this._targetWords.Count() - index - 1;
                     newItemTotalWordsCount = newItemToLists.Count();
 
                     Logger.Instance.Info(BaseClassName, "IsReceivedNewPunctuation", string.Format("stableWordsCont={0} and receivedWordsCount={1}", currentDisplayedItemWordsCount, newItemTotalWordsCount));

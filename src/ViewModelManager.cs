@@ -1974,6 +1974,7 @@ namespace Evritra.Voice.VoiceViewModel
                         {
                             ispreload = true;
                         }
+                        regKey.Close();
                     }
                     if (!ispreload)
                     {
@@ -2107,7 +2108,7 @@ namespace Evritra.Voice.VoiceViewModel
                     //添加header
                     request.Headers.Add("Authorization", "Bearer <ACCESS_TOKEN>");
 
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                     using (Stream stream = response.GetResponseStream())
                     {
                         using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))

@@ -86,6 +86,10 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             Assert.Equal(new[] { 1 }, Logins);
             Assert.Equal(("user-2", "tok-2"), (Recognizer.UserId, Recognizer.Token));
 
+            // Signed in now, a new login hands on no sign-in address.
+            await Account.Login(null, ViewType.VoicePanelView);
+            Assert.Null(address);
+
             // The sign-in is stored, so the next start finds the user.
             await Account.InitialEvritraIDInstance();
             Assert.Equal("user-2", Account.GetEvritraIDData().UserID);

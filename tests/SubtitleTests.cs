@@ -380,8 +380,16 @@ namespace Evritra.Voice.VoiceViewModel.Tests
             Run(window);
             Deliver(Engine(SpeechCommand_Stopped, "NETWORK_ERROR"));
             Assert.Equal((true, NetWorkErrorMsg + Notification_AutoRestart), (window.IsNotificationVisible, window.Notification.PreText));
+
+            // A second error soon after: its notice keeps its own ten seconds, and restarts once.
+            System.Threading.Thread.Sleep(1500);
+            var second = DateTime.Now;
+            Deliver(Engine(SpeechCommand_Stopped, "SERVER_ERROR"));
             WaitUntil(() => !window.IsNotificationVisible && Starts(window).Count == 2, 15000);
+            Assert.True(DateTime.Now - second >= TimeSpan.FromSeconds(10));
             Reach(window, Started);
+            Settle();
+            Assert.Equal(2, Starts(window).Count);
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
         public event Action<int> RefreshTokenEvent;
 
         /// <summary>
-        /// The sign-in page's address (the last one the SDK gave), a message, and the callback
+        /// The sign-in page's address (null when the SDK gave none), a message, and the callback
         /// through which the page reports the signed-in user.
         /// </summary>
         public Action<Uri, string, Action<EvritraIDData>> LogonUrlResponse { get; set; }

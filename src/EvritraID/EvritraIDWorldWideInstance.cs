@@ -108,6 +108,8 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
                 #region RequestToken
                 // request UAD token from SSO SDK
                 string s_Message = "";
+                // Only a sign-in address given by this request is handed on.
+                LogonURL = null;
                 var response = ssoAgent.RequestTokenSilently();
 
                 var s_Token = "";
@@ -172,10 +174,9 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
 
                 }
                 #endregion
-                // This runs on every path through the try, including failures. LogonURL can still
-                // hold a URL from an earlier call, because it is only assigned when a new valid
-                // one arrives. OnLoginCallback is passed so the sign-in page can report the user
-                // data back.
+                // This runs on every path through the try, including failures. LogonURL holds a
+                // URL only when this request gave a new valid one. OnLoginCallback is passed so
+                // the sign-in page can report the user data back.
                 LogonUrlResponse?.Invoke(LogonURL, s_Message, OnLoginCallback);
             }
             catch (Exception ex)

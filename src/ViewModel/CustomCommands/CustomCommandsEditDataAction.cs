@@ -126,10 +126,14 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.CustomCommands
 
         /// <summary>
         /// Hashes the fields that Equals compares, ignoring case where Equals does, so equal
-        /// actions hash alike.
+        /// actions hash alike; null, which Equals accepts, hashes to 0.
         /// </summary>
         public int GetHashCode(CustomCommandsEditDataAction obj)
         {
+            if (obj == null)
+            {
+                return 0;
+            }
             var comparer = System.StringComparer.OrdinalIgnoreCase;
             return (comparer.GetHashCode(obj.Id ?? ""), obj.TypeIndex, obj.TypeCount,
                 comparer.GetHashCode(obj.ActionTypeName ?? ""),

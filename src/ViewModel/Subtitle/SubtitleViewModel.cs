@@ -794,8 +794,8 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
 
             bool isClosed = false;
             // A dialog is needed only when there is content: committed items, or a current
-            // sentence with an ID. With nothing to lose, the data is cleared and the close goes
-            // ahead without asking.
+            // sentence with an ID. With nothing to lose, the close goes ahead without asking, and
+            // SaveTranslateFile drops the temp files before it clears the data.
             if (this.TranscribeDataItems.Count > 0 || !string.IsNullOrEmpty(this.CurrentTranscribeItem.SentenceId))
             {
                 // Without a dialog handler, isClosed stays false, so the window does not close
@@ -828,7 +828,6 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
             }
             else
             {
-                ClearSubtitleDatas();
                 isClosed = true;
             }
 
@@ -944,10 +943,9 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
             FeedbackRaise.Instance.ResetTimer();
             try
             {
-                // Only a Started engine is stopped. A session still in Begining is not stopped by
-                // this call. Stopping is set before the await, so a second call during the stop
-                // does nothing.
-                if (EngineStateForUser == SpeechEngineStateEnum.Started)
+                // A Started engine, or one still in Begining, is stopped. Stopping is set before
+                // the await, so a second call during the stop does nothing.
+                if (EngineStateForUser == SpeechEngineStateEnum.Started || EngineStateForUser == SpeechEngineStateEnum.Begining)
                 {
                     EngineStateForUser = SpeechEngineStateEnum.Stopping;
                     await SpeechServiceManager.Instance.StopSubtitle();
