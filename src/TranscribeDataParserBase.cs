@@ -55,11 +55,11 @@ namespace Evritra.Voice.VoiceViewModel
 
         protected List<string> _targetWords = null;
 
-        protected DispatcherTimer _sourceWordsJunmpTimer = new DispatcherTimer();
+        protected DispatcherTimer _sourceWordsJumpTimer = new DispatcherTimer();
 
-        protected DispatcherTimer _targetwodsJumpTimer = new DispatcherTimer();
+        protected DispatcherTimer _targetWordsJumpTimer = new DispatcherTimer();
 
-        protected int _jumptargetWordsCount = 1;
+        protected int _jumpTargetWordsCount = 1;
 
         protected DispatcherTimer _waitingEndTimer = new DispatcherTimer();
 
@@ -77,11 +77,11 @@ namespace Evritra.Voice.VoiceViewModel
         #region Constructor
         public TranscribeDataParserBase()
         {
-            _sourceWordsJunmpTimer.Interval = TimeSpan.FromMilliseconds(30);
-            _sourceWordsJunmpTimer.Tick += SourceWordsJunmpTimer_Tick;
+            _sourceWordsJumpTimer.Interval = TimeSpan.FromMilliseconds(30);
+            _sourceWordsJumpTimer.Tick += SourceWordsJumpTimer_Tick;
 
-            _targetwodsJumpTimer.Interval = TimeSpan.FromMilliseconds(30);
-            _targetwodsJumpTimer.Tick += TargetWordJumpTimer_Tick;
+            _targetWordsJumpTimer.Interval = TimeSpan.FromMilliseconds(30);
+            _targetWordsJumpTimer.Tick += TargetWordJumpTimer_Tick;
 
             _waitingEndTimer.Interval = TimeSpan.FromSeconds(3);
             _waitingEndTimer.Tick += WaitingEndTimer_Tick;
@@ -627,7 +627,7 @@ namespace Evritra.Voice.VoiceViewModel
 
             try
             {
-                _sourceWordsJunmpTimer.Stop();
+                _sourceWordsJumpTimer.Stop();
 
                 bool isFoundInWordsList = false;
 
@@ -653,12 +653,12 @@ namespace Evritra.Voice.VoiceViewModel
 
                 if (isFoundInWordsList) // find \n in the  words list
                 {
-                    var receivedtWords = StringToWordsList(newItem.SourceText, ConfigInstance.CurrentSourceLanguage.ID);
+                    var receivedWords = StringToWordsList(newItem.SourceText, ConfigInstance.CurrentSourceLanguage.ID);
                     // Drops the queued words of the current sentence, including the line break
                     // itself, because the start position is one past it, and replaces them with
                     // the words of the new result.
                     _sourceWords.RemoveRange(currentSentenceStartPosition, _sourceWords.Count - currentSentenceStartPosition);
-                    _sourceWords.AddRange(receivedtWords);
+                    _sourceWords.AddRange(receivedWords);
                 }
                 else// can't find in the words list
                 {
@@ -726,7 +726,7 @@ namespace Evritra.Voice.VoiceViewModel
                     this.DisplayTranslateItem.SourceText = this.DisplayTranslateItem.SourceText.Substring(index + 1);
                 }
 
-                _sourceWordsJunmpTimer.Start();
+                _sourceWordsJumpTimer.Start();
             }
             catch (Exception e)
             {
@@ -743,7 +743,7 @@ namespace Evritra.Voice.VoiceViewModel
 
         }
 
-        protected void SourceWordsJunmpTimer_Tick(object sender, EventArgs e)
+        protected void SourceWordsJumpTimer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -764,7 +764,7 @@ namespace Evritra.Voice.VoiceViewModel
                         // empty.
                         this.DisplayTranslateItem.SourceText += _sourceWords[0];
 
-                        if (_sourceWords[0].ToString() == "\n")
+                        if (_sourceWords[0] == "\n")
                         {
                             _sourceWords.RemoveAt(0);
                             if (_sourceWords.Count > 0)
@@ -791,13 +791,13 @@ namespace Evritra.Voice.VoiceViewModel
                 {
                     if (this.EngineStateForUser == SpeechEngineStateEnum.Ready)
                     {
-                        _sourceWordsJunmpTimer.Stop();
+                        _sourceWordsJumpTimer.Stop();
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(BaseClassName, "SourceWordsJunmpTimer_Tick", "Failed for " + ex.Message);
+                Logger.Instance.Error(BaseClassName, "SourceWordsJumpTimer_Tick", "Failed for " + ex.Message);
             }
         }
 
@@ -807,7 +807,7 @@ namespace Evritra.Voice.VoiceViewModel
             {
                 Logger.Instance.Info(BaseClassName, "UpdateTargetTextOnWordsInterval", "Begin and newSentenceid=" + newItem.SentenceId + "\ncurrent item sentenceid=" + this.CurrentTranscribeItem.SentenceId);
 
-                _targetwodsJumpTimer.Stop();
+                _targetWordsJumpTimer.Stop();
 
                 if (this._targetWords == null)
                 {
@@ -831,11 +831,11 @@ namespace Evritra.Voice.VoiceViewModel
                     }
                     else
                     {
-                        ReplaceDispalyedTargetText(newItem, punctuationIndex, currentSentenceStartPosition);
+                        ReplaceDisplayedTargetText(newItem, punctuationIndex, currentSentenceStartPosition);
                     }
                 }
 
-                _targetwodsJumpTimer.Start();
+                _targetWordsJumpTimer.Start();
 
                 this.ClearTargetTextOld4Sentence();
             }
@@ -872,11 +872,11 @@ namespace Evritra.Voice.VoiceViewModel
             }
         }
 
-        private void ReplaceDispalyedTargetText(TranslateItem newItem, int punctuationIndex, int currentItemStartIndex)
+        private void ReplaceDisplayedTargetText(TranslateItem newItem, int punctuationIndex, int currentItemStartIndex)
         {
             try
             {
-                Logger.Instance.Info(BaseClassName, "ReplaceDispalyedTargetText", string.Format("Begin and punctuationIndex={0}, currentItemStartIndex={1}", punctuationIndex, currentItemStartIndex));
+                Logger.Instance.Info(BaseClassName, "ReplaceDisplayedTargetText", string.Format("Begin and punctuationIndex={0}, currentItemStartIndex={1}", punctuationIndex, currentItemStartIndex));
                 int i = string.IsNullOrEmpty(this.DisplayTranslateItem.TargetText) ? 0 : this.DisplayTranslateItem.TargetText.Length;
                 int currentDisplayedIndex = currentItemStartIndex;
 
@@ -897,7 +897,7 @@ namespace Evritra.Voice.VoiceViewModel
                 // its remaining part up to the punctuation is queued.
                 if (currentDisplayedIndex == i) // displayed Item is smaller than new Item
                 {
-                    Logger.Instance.Info(BaseClassName, "ReplaceDispalyedTargetText", string.Format("i=={0} and this._words.count={1}, j={2}, newItem.TargetText.Length={3}", i, _targetWords?.Count, j, newItem.TargetText.Length));
+                    Logger.Instance.Info(BaseClassName, "ReplaceDisplayedTargetText", string.Format("i=={0} and this._words.count={1}, j={2}, newItem.TargetText.Length={3}", i, _targetWords?.Count, j, newItem.TargetText.Length));
                     if (j <= punctuationIndex)
                     {
                         // The rest of a partly shown word is appended directly so that words stay
@@ -931,7 +931,7 @@ namespace Evritra.Voice.VoiceViewModel
                 }
                 else // displayed Item is larger than new Item
                 {
-                    Logger.Instance.Info(BaseClassName, "ReplaceDispalyedTargetText", "the dispaly text is larger than new item target text.");
+                    Logger.Instance.Info(BaseClassName, "ReplaceDisplayedTargetText", "the dispaly text is larger than new item target text.");
 
                     // The new text is shorter, so everything displayed past the compared part is
                     // removed and the queue is cleared.
@@ -946,11 +946,11 @@ namespace Evritra.Voice.VoiceViewModel
                     }
                 }
 
-                Logger.Instance.Info(BaseClassName, "ReplaceDispalyedTargetText", "End and DisplayTargetText is \n" + this.DisplayTranslateItem.TargetText);
+                Logger.Instance.Info(BaseClassName, "ReplaceDisplayedTargetText", "End and DisplayTargetText is \n" + this.DisplayTranslateItem.TargetText);
             }
             catch (Exception e)
             {
-                Logger.Instance.Error(BaseClassName, "ReplaceDispalyedTargetText", "Error for " + e.Message);
+                Logger.Instance.Error(BaseClassName, "ReplaceDisplayedTargetText", "Error for " + e.Message);
             }
         }
 
@@ -965,19 +965,19 @@ namespace Evritra.Voice.VoiceViewModel
                         //dynamic jump target word by word count because some times .net can't handle so many timer data
                         if (_targetWords.Count >= 25)
                         {
-                            _jumptargetWordsCount = _targetWords.Count / 25 + 1;
+                            _jumpTargetWordsCount = _targetWords.Count / 25 + 1;
                         }
                         else
                         {
-                            _jumptargetWordsCount = 1;
+                            _jumpTargetWordsCount = 1;
                         }
 
-                        for (int i = 0; i < _jumptargetWordsCount; i++)
+                        for (int i = 0; i < _jumpTargetWordsCount; i++)
                         {
                             // The space goes in only when this tick appends a word: a line break
                             // that waits alone for its next word appends nothing.
                             if (LanguageIsLatinSeries(ConfigInstance.CurrentTargetLanguage.ID) && !string.IsNullOrEmpty(this.DisplayTranslateItem.TargetText)
-                                && (_targetWords[0].ToString() != "\n" || _targetWords.Count > 1))
+                                && (_targetWords[0] != "\n" || _targetWords.Count > 1))
                             {
                                 if (this.DisplayTranslateItem.TargetText.Last().ToString() != "\n")
                                 {
@@ -988,7 +988,7 @@ namespace Evritra.Voice.VoiceViewModel
                             // A line break is only consumed when another word follows it, so the
                             // text never ends on a bare break. The break and the first word of the
                             // next line are appended together.
-                            if (_targetWords[0].ToString() == "\n")
+                            if (_targetWords[0] == "\n")
                             {
                                 if (_targetWords.Count>1)
                                 {
@@ -1013,7 +1013,7 @@ namespace Evritra.Voice.VoiceViewModel
                             // the engine is running it keeps ticking and waits for new words.
                             if (_targetWords.Count == 0 && this.EngineStateForUser==SpeechEngineStateEnum.Ready)
                             {
-                                _targetwodsJumpTimer.Stop();
+                                _targetWordsJumpTimer.Stop();
                                 break;
                             }
                         }
@@ -1116,7 +1116,7 @@ namespace Evritra.Voice.VoiceViewModel
 
                 if (newItemTotalWordsCount > currentDisplayedItemWordsCount)
                 {
-                    bool isGotNewPunctuatuation = false;
+                    bool isGotNewPunctuation = false;
                     foreach (var word in newItemToLists.Skip(currentDisplayedItemWordsCount))
                     {
                         if (IsLastCharIsPunctuation(word))
@@ -1156,7 +1156,7 @@ namespace Evritra.Voice.VoiceViewModel
                                     result = new Tuple<bool, int>(true, index + currentDisplayedItemWordsCount);
                                 }
 
-                                isGotNewPunctuatuation = true;
+                                isGotNewPunctuation = true;
 
                                 break;
                             }
@@ -1167,7 +1167,7 @@ namespace Evritra.Voice.VoiceViewModel
 
                     // With no usable punctuation, a backlog of more than ten new words flushes the
                     // whole text so the display does not fall too far behind.
-                    if (!isGotNewPunctuatuation && (newItemTotalWordsCount - currentDisplayedItemWordsCount) > 10)
+                    if (!isGotNewPunctuation && (newItemTotalWordsCount - currentDisplayedItemWordsCount) > 10)
                     {
                         Logger.Instance.Info(BaseClassName, "IsReceivedNewPunctuation", "the receive count more than stablecount 8");
 
@@ -1203,7 +1203,7 @@ namespace Evritra.Voice.VoiceViewModel
                     case "chinese":
                     case "zh-hant":
                         // Character-based languages are split into one word per character.
-                        words = text.Select(c => (c.ToString())).ToList();
+                        words = text.Select(c => c.ToString()).ToList();
                         break;
                     case "english":
                     case "fr-fr":

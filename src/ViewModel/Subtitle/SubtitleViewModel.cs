@@ -271,9 +271,9 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
             SubConfigInstance.SetSupportedLanguageList();
         }
 
-        private void Instance_VSIStatusChanged(bool type)
+        private void Instance_VSIStatusChanged(bool vsiAvailable)
         {
-            IsVsiAuthorized = type;
+            IsVsiAuthorized = vsiAvailable;
         }
 
         /// <summary>
@@ -304,10 +304,10 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
         /// Follows the system mute state into IsCheckMic. That can stop a running session through
         /// the IsCheckMic setter. On mute, a notice offers a link to turn the microphone back on.
         /// </summary>
-        private void System_MicrophoneChanged(bool obj)
+        private void System_MicrophoneChanged(bool isMicrophoneOn)
         {
-            IsCheckMic = obj;
-            if (!obj)
+            IsCheckMic = isMicrophoneOn;
+            if (!isMicrophoneOn)
             {
                 LVALudp.Instance.Ludp_Subtitle_ToastDisplay("Microphone mute");
                 IsNotificationVisible = true;
@@ -777,9 +777,9 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
         /// On a confirmed close, the temp files are kept or discarded by the save choices the
         /// dialog left in ToSaveTextFile and ToSaveAudioFile.
         /// </summary>
-        public bool ClosingWindow(object paramter, bool isClose = false)
+        public bool ClosingWindow(object parameter, bool isClose = false)
         {
-            if (CloseConfirm(paramter, isClose))
+            if (CloseConfirm(parameter, isClose))
             {
                 SaveTranslateFile();
                 return true;
@@ -920,9 +920,9 @@ namespace Evritra.Voice.VoiceViewModel.ViewModel.Subtitle
             Logger.Instance.Info(ClassName, "StartPrivate", "Begin");
             // Stops the word-animation timer so leftover words from the last session do not reach
             // the cleared display.
-            if (_targetwodsJumpTimer.IsEnabled)
+            if (_targetWordsJumpTimer.IsEnabled)
             {
-                _targetwodsJumpTimer.Stop();
+                _targetWordsJumpTimer.Stop();
             }
 
             ClearData();
