@@ -253,7 +253,7 @@ namespace Evritra.Voice.VoiceViewModel
         {
             get
             {
-                return (ViewModelManager.Instance.ProductEndpoint?.ToLower() == Constants.EndpointCode_CN) ? true : false;
+                return ViewModelManager.Instance.ProductEndpoint?.ToLower() == Constants.EndpointCode_CN;
             }
         }
 
@@ -499,7 +499,7 @@ namespace Evritra.Voice.VoiceViewModel
             SpeechServiceManager.Instance.SendMessageToServiceEvent -= Instance_SendMessageToServiceEvent;
             SpeechServiceManager.Instance.UnInitial();
             VoiceEngineController.Instance.EngineEvent -= Instance_EngineEvent;
-            VoiceEngineController.Instance.Unintial();
+            VoiceEngineController.Instance.UnInitial();
             SystemPropertyChangedRiser.SystemPropertyChangedEvent -= OnSystemValueChanged;
             SystemPropertyChangedNotifierManager.Instance.UnInitial();
 
@@ -541,28 +541,28 @@ namespace Evritra.Voice.VoiceViewModel
                         return;
                     }
 
-                    var i_Si_ContentData = new ContentData()
+                    var content = new ContentData()
                     {
                         Name = "WakeupTrigger",
                         Content = triggerType,
                         ContentType = typeof(ACTIVATION_TYPE)
                     };
-                    ClientMessage i_Si_Message = new ClientMessage()
+                    ClientMessage clientMessage = new ClientMessage()
                     {
                         Msg = Constants.MessageType_Cognition,
                         Command = Constants.CognitionCommand_Cognition_WakeupStart,
-                        Content = i_Si_ContentData
+                        Content = content
                     };
-                    this.SendMessageToService(i_Si_Message);
+                    this.SendMessageToService(clientMessage);
                 }
                 else
                 {
-                    ClientMessage i_Si_Message = new ClientMessage()
+                    ClientMessage clientMessage = new ClientMessage()
                     {
                         Msg = Constants.MessageType_Cognition,
                         Command = Constants.CognitionCommand_Cognition_WakeupStop
                     };
-                    this.SendMessageToService(i_Si_Message);
+                    this.SendMessageToService(clientMessage);
                 }
             }
             catch (Exception ex)
@@ -1210,13 +1210,13 @@ namespace Evritra.Voice.VoiceViewModel
                 // reflects voice enablement, not whether the registration succeeded.
                 if (registerResultData != null)
                 {
-                    var hardketKeyName = registerResultData?.LVAWinServiceConfigInfoData?.HWHotKeyName;
-                    if (!string.IsNullOrEmpty(hardketKeyName))
+                    var hardwareHotKeyName = registerResultData?.LVAWinServiceConfigInfoData?.HWHotKeyName;
+                    if (!string.IsNullOrEmpty(hardwareHotKeyName))
                     {
                         HotKeyData hotkey = new HotKeyData()
                         {
                             Type = HotKeyType.HardwareHotKey,
-                            Name = hardketKeyName
+                            Name = hardwareHotKeyName
                         };
                         TryToRefreshHotKey(hotkey);
                     }
@@ -1427,7 +1427,7 @@ namespace Evritra.Voice.VoiceViewModel
 
             if (!ret)
             {
-                ServiceType i_Sp_Type = MessageAssembler.ServiceNameToType(sService);
+                ServiceType serviceType = MessageAssembler.ServiceNameToType(sService);
 
                 if (string.IsNullOrEmpty(sResponse))
                 {
@@ -1436,7 +1436,7 @@ namespace Evritra.Voice.VoiceViewModel
                     sResponse = "处理失败";
                 }
 
-                this.ResponseOfOperation(i_Sp_Type, status: 1, callback: callback, keyword: "ProcessOperationByServiceName", response: sResponse);
+                this.ResponseOfOperation(serviceType, status: 1, callback: callback, keyword: "ProcessOperationByServiceName", response: sResponse);
             }
             Logger.Instance.Info(ClassName, "ProcessOperationByServiceName", "End");
             return ret;
@@ -1582,8 +1582,7 @@ namespace Evritra.Voice.VoiceViewModel
                         var closeWindow = sMessage?.Content?.Content;
                         if (closeWindow is bool)
                         {
-                            bool closeWindowBool = (bool)closeWindow;
-                            this.ActivateTranslator_CameraMeeting(closeWindowBool);
+                            this.ActivateTranslator_CameraMeeting((bool)closeWindow);
                         }
                         break;
                     }
@@ -1928,7 +1927,6 @@ namespace Evritra.Voice.VoiceViewModel
             if (errorCode == 1)
             {
                 //add the following function to update the Evritra ID token when the evritra ID is not logged in.
-                var userData = EvritraIDManager.Instance.GetEvritraIDData();
                 VoiceRecognizeController.Instance.UpdateEvritraIdStatus(null, null, null, null);
             }
         }
@@ -2095,7 +2093,7 @@ namespace Evritra.Voice.VoiceViewModel
             // right after this returns.
             _serverEndpoints.Clear();
             uint retComponent = 0x00;
-            if (productEndpoint.Equals("cn", StringComparison.OrdinalIgnoreCase))
+            if (productEndpoint.Equals(Constants.EndpointCode_CN, StringComparison.OrdinalIgnoreCase))
             {
                 #region cloud setting
                 string settings = null;
@@ -2959,7 +2957,7 @@ namespace Evritra.Voice.VoiceViewModel
                             else
                             {
                                 Logger.Instance.Error(ClassName, "ParseCommandLineArgPrivate",
-                                    "Call Wakeup function by commandline parameter failed as CongitiveEnabled=false");
+                                    "Call Wakeup function by commandline parameter failed as CognitiveEnabled=false");
                                 this.ShowNotifyIconContextMenu();
                             }
                         }
@@ -3199,7 +3197,7 @@ namespace Evritra.Voice.VoiceViewModel
 
         public void SetAudioDeviceInUse(VoiceSourceType inputType, string audioDeviceName)
         {
-            SetAudioDeviceInUseRequestData setAudioDeviceInUseRequr = new SetAudioDeviceInUseRequestData()
+            SetAudioDeviceInUseRequestData setAudioDeviceInUseRequest = new SetAudioDeviceInUseRequestData()
             {
                 InputType = inputType,
                 AudioDeviceName = audioDeviceName
@@ -3207,7 +3205,7 @@ namespace Evritra.Voice.VoiceViewModel
             ContentData content = new ContentData()
             {
                 Name = Constants.MessageType_Others,
-                Content = setAudioDeviceInUseRequr,
+                Content = setAudioDeviceInUseRequest,
                 ContentType = typeof(SetAudioDeviceInUseRequestData),
             };
 
@@ -3437,8 +3435,7 @@ namespace Evritra.Voice.VoiceViewModel
                             {
                                 // Any value other than "true" (ignoring case) counts as
                                 // deactivate.
-                                bool bActivate = (actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase)) ?
-                                    true : false;
+                                bool bActivate = actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase);
                                 if (bActivate)
                                 {
                                     this.ActivateVoiceInput();
@@ -3455,8 +3452,7 @@ namespace Evritra.Voice.VoiceViewModel
                         {
                             if (!string.IsNullOrEmpty(actionData.ActionData))
                             {
-                                bool bActivate = (actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase)) ?
-                                    true : false;
+                                bool bActivate = actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase);
                                 if (bActivate)
                                 {
                                     this.ActivateSubtitle();
@@ -3472,8 +3468,7 @@ namespace Evritra.Voice.VoiceViewModel
                         {
                             if (!string.IsNullOrEmpty(actionData.ActionData))
                             {
-                                bool bActivate = (actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase)) ?
-                                    true : false;
+                                bool bActivate = actionData.ActionData.Equals("true", StringComparison.OrdinalIgnoreCase);
                                 if (bActivate)
                                 {
                                     this.ActivateTranslator();
@@ -3581,11 +3576,11 @@ namespace Evritra.Voice.VoiceViewModel
             }
         }
 
-        public void OnMonitorPowerEvent(uint moniterState)
+        public void OnMonitorPowerEvent(uint monitorState)
         {
             try
             {
-                switch (moniterState)
+                switch (monitorState)
                 {
                     // Wake-word detection pauses while the display is off. The token is refreshed
                     // on power-on only once recognition has initialised.
@@ -3677,14 +3672,14 @@ namespace Evritra.Voice.VoiceViewModel
             // ad service is connected.
             if (AdvertisementManager.Instance.IsAdServiceStayConnected() && !BalanceManager.Instance.IsPaiedAccount)
             {
-                string glassStr = "{\"adRenderer\":{\"version\":\"1.0\",\"ready\":true}}";
-                UpdateContextToService(Constants.CognitionCommand_Cognition_ContextUpdate_AdRendererState, glassStr);
+                string adRendererState = "{\"adRenderer\":{\"version\":\"1.0\",\"ready\":true}}";
+                UpdateContextToService(Constants.CognitionCommand_Cognition_ContextUpdate_AdRendererState, adRendererState);
                 ADRenderStatus = true;
             }
             else
             {
-                string glassStr = "{\"adRenderer\":{\"version\":\"1.0\",\"ready\":false}}";
-                UpdateContextToService(Constants.CognitionCommand_Cognition_ContextUpdate_AdRendererState, glassStr);
+                string adRendererState = "{\"adRenderer\":{\"version\":\"1.0\",\"ready\":false}}";
+                UpdateContextToService(Constants.CognitionCommand_Cognition_ContextUpdate_AdRendererState, adRendererState);
                 ADRenderStatus = false;
             }
         }

@@ -93,11 +93,11 @@ namespace Evritra.Voice.VoiceEngine
                 });
         }
 
-        public void Unintial()
+        public void UnInitial()
         {
             IsStarted = false;
             VoiceRecognizeController.Instance.IsInited = false;
-            Logger.Instance.Info(ClassName, "Unintial", "Engine stopped");
+            Logger.Instance.Info(ClassName, "UnInitial", "Engine stopped");
         }
 
         /// <summary>
