@@ -235,11 +235,11 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
             catch (Exception ex)
             {
                 Logger.Instance.Info(nameof(EvritraIDWorldWideInstance),
-                    "GetEvritraIDErrorMessag", "Failed for " + ex.Message);
+                    "GetEvritraIDErrorMessage", "Failed for " + ex.Message);
             }
 
             Logger.Instance.Info(nameof(EvritraIDWorldWideInstance),
-                "GetEvritraIDErrorMessag", "End");
+                "GetEvritraIDErrorMessage", "End");
 
             return s_Message;
         }
@@ -463,10 +463,10 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
                     {
                         return;
                     }
-                    var temp = ssoAgent.GetUserProfile(EvritraID.Token);
-                    if (temp != null && temp.success && !string.IsNullOrEmpty(temp.jsonResponse))
+                    var profileResponse = ssoAgent.GetUserProfile(EvritraID.Token);
+                    if (profileResponse != null && profileResponse.success && !string.IsNullOrEmpty(profileResponse.jsonResponse))
                     {
-                        var responseObj = JObject.Parse(temp.jsonResponse);
+                        var responseObj = JObject.Parse(profileResponse.jsonResponse);
 
                         if (responseObj != null)
                         {
@@ -490,9 +490,9 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
                     }
                     else
                     {
-                        // When temp itself is null, this line throws. The exception is caught
+                        // When the response itself is null, this line throws. The exception is caught
                         // below, so the refresh ends with only a log entry.
-                        if (temp.status == 1001)
+                        if (profileResponse.status == 1001)
                         {
                             await RefreshEvritraIDUADToken();
                         }
