@@ -490,8 +490,8 @@ namespace Evritra.Voice.VoiceViewModel.EvritraID
                     }
                     else
                     {
-                        // When the response itself is null, this line throws. The exception is caught
-                        // below, so the refresh ends with only a log entry.
+                        // When the response itself is null, this line throws. The exception is
+                        // caught below, so the refresh ends with only a log entry.
                         if (profileResponse.status == 1001)
                         {
                             await RefreshEvritraIDUADToken();
